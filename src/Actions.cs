@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using WindowsInstaller;
-using Utils;
+using static MainProg.Utils;
 
 namespace MainProg
 {
@@ -314,7 +314,7 @@ namespace MainProg
         internal static bool IsOutOfDiskSpace(ProcessStartInfo action, string installdir)
         {
             bool isOutOfDiskSpace = false;
-            if (m_td.JobItemInWork.SetupCommands.InstallAction == JobInQueue.JobActions.JobInstall   
+            if (m_td.JobItemInWork.SetupCommands.InstallAction == JobItemInWork.InstallAction.Install
                 && action.FileName.Equals("msiexec.exe", StringComparison.CurrentCultureIgnoreCase))
             {
                 // UI is suppressed so opening and costing the package shows no installer dialogs.
@@ -352,8 +352,8 @@ namespace MainProg
 
                     // Both COM objects are released explicitly so the package file is not left
                     // held open while msiexec later runs against the same file.
-                    Marshal.FinalReleaseComObject(msiSession);
-                    Marshal.FinalReleaseComObject(msiDatabase);
+                    if (Marshal.IsComObject(msiSession)) Marshal.FinalReleaseComObject(msiSession);
+                    if (Marshal.IsComObject(msiDatabase)) Marshal.FinalReleaseComObject(msiDatabase);
                 }
             }
             return isOutOfDiskSpace;

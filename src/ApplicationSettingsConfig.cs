@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using System.Windows;
+using System.Windows.Forms;
 using MainProg.Properties;
 
 namespace MainProg
@@ -89,7 +89,7 @@ namespace MainProg
     /// The workspace default is placed at the root of the drive that holds the Windows folder. For
     /// example, a Windows folder of C:\Windows gives C:\MELVENIX\Workspaces.
     /// </summary>
-    private static string DefaultWorkspacesFolder => new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Windows)).Root.FullName
+    private static string DefaultWorkspacesFolder => new DirectoryInfo(Environment.GetEnvironmentVariable("windir")).Root.FullName
       + WorkspacesDefaultFolder;
 
     /// <summary>
@@ -250,11 +250,11 @@ namespace MainProg
     /// under Program Files, which is the same folder as the 64-bit default.
     /// </summary>
     private static string DefaultDestFolder32Bits => Program.Is64BitOperatingSystem
-      ? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + ProgFilesAppFolder
-      : Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + ProgFilesAppFolder;
+      ? Environment.GetEnvironmentVariable("ProgramFiles(x86)") + ProgFilesAppFolder
+      : Environment.GetEnvironmentVariable("ProgramFiles") + ProgFilesAppFolder;
 
     private static string DefaultDestFolder64Bits => 
-      Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + ProgFilesAppFolder;
+      Environment.GetEnvironmentVariable("ProgramFiles") + ProgFilesAppFolder;
 
     /// <summary>
     /// Leading and trailing backslashes matter, because the resulting paths are compared as exact

@@ -131,7 +131,7 @@ namespace MainProg
         private void AddTopNodes(Utils.EnumProductCategory dbProdCat)
         {
             foreach(InstallPackagesDataSet.ProductGroupsRow topGroupRow in 
-                Program.AppConfig.ProdDataFile.ProductConfigDs.ProductGroups)
+                Program.AppConfig.ProdDataFile.productConfigDs.ProductGroups)
             {
                 if (topGroupRow.IsGroupIsMemberOfProductGroupNull())
                 {

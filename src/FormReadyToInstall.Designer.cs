@@ -93,7 +93,7 @@ namespace MainProg {
             // 
             // pictureBox1
             // 
-            this.pictureBox1.Image = global::MainProg.Properties.Resources.IsDialogBannerDNVGL;            
+            this.pictureBox1.Image = global::MainProg.Properties.Resources.IsDialogBannerOBBEBEX;            
             this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new System.Drawing.Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";

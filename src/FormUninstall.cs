@@ -442,7 +442,7 @@ public class FormUninstall : Form
           InstallAction = JobItemInWork.InstallAction.Uninstall
         };
 
-        _ = Program.JobsInQueueQ.AddUninstallProduct(objJobInQueue);
+        Program.JobsInQueueQ.AddUninstallProduct(objJobInQueue);
       }
     }
 
@@ -606,7 +606,7 @@ public class FormUninstall : Form
     // 
     // pictureBox1
     // 
-    pictureBox1.Image = Properties.Resources.IsDialogBannerDNVGL;
+    pictureBox1.Image = Properties.Resources.IsDialogBannerOBBEBEX;
     pictureBox1.InitialImage = null;
     pictureBox1.Location = new Point(-3, 0);
     pictureBox1.Name = "pictureBox1";

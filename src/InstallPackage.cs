@@ -53,7 +53,7 @@ namespace MainProg {
             arpView.Close();
             // The view is a COM object, so it is released explicitly here rather than left for the
             // garbage collector.
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpView);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(arpView)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpView);
         }
 
         internal Color NodeColorInstalledProduct() {
@@ -112,10 +112,10 @@ namespace MainProg {
 
             WindowsInstaller.Record rec = arpView.Fetch();
             while (rec != null) {
-                string strAction = rec.get_StringData(1).Trim();
-                string strType = rec.get_StringData(2).Trim();
-                string strSource = rec.get_StringData(3).Trim();
-                string strTarget = rec.get_StringData(4).Trim();
+                string strAction = rec[1].Trim();
+                string strType = rec[2].Trim();
+                string strSource = rec[3].Trim();
+                string strTarget = rec[4].Trim();
                 if (strAction.Equals("SetARPINSTALLLOCATION", StringComparison.InvariantCultureIgnoreCase) &&
                     strType.Equals("51") && strSource.Equals("ARPINSTALLLOCATION", StringComparison.InvariantCultureIgnoreCase)
                     && strTarget.StartsWith("[", StringComparison.OrdinalIgnoreCase) && strTarget.EndsWith("]", StringComparison.OrdinalIgnoreCase)) {
@@ -127,9 +127,9 @@ namespace MainProg {
                         arpViewParentDirectory.Execute();
                         WindowsInstaller.Record recParent = arpViewParentDirectory.Fetch();
                         if (recParent != null) {
-                            string directoryParent = recParent.get_StringData(1).Trim();
+                            string directoryParent = recParent[1].Trim();
                             arpViewParentDirectory.Close();
-                            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpViewParentDirectory);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(arpViewParentDirectory)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpViewParentDirectory);
                             if (directoryParent.Equals("INSTALLDIR") && Directory.Exists(InstallLocation)) {
                                 DirectoryInfo parentDir = new DirectoryInfo(InstallLocation).Parent;
                                 if (parentDir == null) break;
@@ -145,7 +145,7 @@ namespace MainProg {
                 rec = arpView.Fetch();
             }
             arpView.Close();
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpView);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(arpView)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpView);
             return;
         }
 
@@ -153,13 +153,13 @@ namespace MainProg {
             try {
                 // 14 is the maximum number of summary properties that may be updated; here the
                 // object is only read.
-                WindowsInstaller.SummaryInfo spi = msiDb.SummaryInformation[14];
+                WindowsInstaller.SummaryInfo spi = msiDb[14];
                 switch (sumInfoProp) {
                     case SummaryInformationPropertyItem.Template:
-                        Template = spi[(int)sumInfoProp];
+                        Template = (string)spi[(int)sumInfoProp];
                         break;
                     case SummaryInformationPropertyItem.Revision_number:
-                        PackageCodeInThisSetup = spi[(int)sumInfoProp];
+                        PackageCodeInThisSetup = (string)spi[(int)sumInfoProp];
                         break;
                     default:
                         // Only Template and Revision_number are handled; any other value just logs
@@ -167,7 +167,7 @@ namespace MainProg {
                         Program.writeToOutput.WriteLine(@"Save summary information property " + sumInfoProp + @" is not implemented!");
                         break;
                 }
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(spi);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(spi)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(spi);
             } catch (Exception e) {
                 Program.writeToOutput.WriteLine(e.Message);
             }

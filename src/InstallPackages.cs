@@ -6,7 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Windows;
+using System.Windows.Forms;
 using WindowsInstaller;
 
 namespace MainProg
@@ -499,7 +499,7 @@ namespace MainProg
         {
             get
             {
-                return "INSTALLDIR=\"" + this.GetInstalldirDefaultOrCusom + "\"";
+                return "INSTALLDIR=\"" + this.GetInstalldirDefaultOrCusom.TrimEnd('\\') + "\"";
             }
         }
 
@@ -596,12 +596,12 @@ namespace MainProg
                 getProductCodeView.Close();
                 // The view is released at once so the COM object does not keep the MSI file open.
                 // The record objects are not released.
-                Marshal.FinalReleaseComObject(getProductCodeView);
+                if (Marshal.IsComObject(getProductCodeView)) Marshal.FinalReleaseComObject(getProductCodeView);
                 return getProductCodePropertyValue;
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
                 // An empty string stands for failure; AddNewInstallPackage relies on it for
                 // ProductCode to skip the file.
                 return "";
@@ -651,7 +651,7 @@ namespace MainProg
                     {
                         if (MsiDb != null)
                         {
-                            Marshal.FinalReleaseComObject(MsiDb);
+                            if (Marshal.IsComObject(MsiDb)) Marshal.FinalReleaseComObject(MsiDb);
                         }
                     }
                 }
@@ -1190,7 +1190,7 @@ namespace MainProg
             // behind, while a duplicate upgrade code below throws.
             if (foundduplicateProductName != null)
             {
-                System.Windows.MessageBox.Show("ProductName " + productName + " already exists");
+                MessageBox.Show("ProductName " + productName + " already exists");
                 return;
             }
             InstallPackages foundduplicateUpgradeCode = MainProg.Program.AppConfig.MelvenixInstPkgs.Find(

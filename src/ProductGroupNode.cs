@@ -135,13 +135,13 @@ namespace MainProg
             // Single quotes are doubled so that a group name containing an apostrophe does not
             // break the DataTable filter expression.
             foreach (System.Data.DataRow productGroupRow in
-                Program.AppConfig.ProdDataFile.ProductConfigDs.ProductGroupPackages.Select("ProductGroup='" + Text.Replace("'", "''") + @"'"))
+                Program.AppConfig.ProdDataFile.productConfigDs.ProductGroupPackages.Select("ProductGroup='" + Text.Replace("'", "''") + @"'"))
             {
                 InstallPackagesDataSet.
                 ProductGroupPackagesRow productPackRow =  (InstallPackagesDataSet.ProductGroupPackagesRow) productGroupRow;
 
                 InstallPackagesDataSet.InstallPackagesRow installPackagesRow =
-                    Program.AppConfig.ProdDataFile.ProductConfigDs.InstallPackages.FindByProductName(productPackRow.ProductName);
+                    Program.AppConfig.ProdDataFile.productConfigDs.InstallPackages.FindByProductName(productPackRow.ProductName);
                 if (installPackagesRow != null)
                 {
                     var prodIndex = Program.AppConfig.MelvenixInstPkgs.FindIndex(
@@ -171,7 +171,7 @@ namespace MainProg
             }
             // Any row whose parent is this group becomes a child group, and that child in turn
             // loads its own children.
-            foreach (var rw in Program.AppConfig.ProdDataFile.ProductConfigDs.ProductGroups)
+            foreach (var rw in Program.AppConfig.ProdDataFile.productConfigDs.ProductGroups)
             {
                 if (!rw.IsGroupIsMemberOfProductGroupNull() && ProductGroupName.Equals(rw.GroupIsMemberOfProductGroup))
                 {

@@ -208,7 +208,7 @@ namespace MainProg
             {
                 // The Windows Installer COM object is created lazily on first use and then reused.
                 if (_msinstaller == null)
-                    _msinstaller = (Installer)Activator.CreateInstance(Type.GetTypeFromProgID("WindowsInstaller.Installer"));
+                    _msinstaller = (Installer)Microsoft.VisualBasic.Interaction.CreateObject("WindowsInstaller.Installer");
                 return _msinstaller;
             }
         }
@@ -338,9 +338,9 @@ namespace MainProg
 
                     // For 64 bits OS, but this app is running in a 32-bit image. "Program Files" is not detected correctly, use "Program files (X86)" instead
                     if (Is64BitOperatingSystem &&
-                        string.Equals(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
+                        string.Equals(Environment.GetEnvironmentVariable("ProgramFiles(x86)"),
 
-                                      Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)))
+                                      Environment.GetEnvironmentVariable("ProgramFiles")))
                     {
                         writeToOutput.WriteLine("Unable to detect \"Program files\" folder for 64-bit applications while this application is running in a 32-bit image!");
                         return SetReturnErrorlevel(ApplicationExitCodes.SystemRequirementCheckFailed);
@@ -1162,7 +1162,7 @@ namespace MainProg
 
             // The minimum is Windows XP SP3, which is version 5.1 with the "Service Pack 3"
             // string. Any later NT version passes. Non-NT platforms always fail.
-            if (operatingSystem.Platform == PlatformID.Win32NT)
+            if (Environment.GetEnvironmentVariable("OS") == "Windows_NT")
             {
                 // Must be XP (build 5.1) and at least XP with servicepack 3.
                 if ((operatingSystem.Version.CompareTo(new Version("5.1")) < 0) ||

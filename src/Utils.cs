@@ -111,7 +111,8 @@ namespace MainProg
         {
             Redist,
             Common,
-            DnvsApp
+            DnvsApp,
+            GaldalorApp = DnvsApp
         }
 
 

@@ -22,6 +22,39 @@ namespace MainProg.Properties
     /// <summary>
     /// Marks a string parameter that must name one of the calling method's parameters.
     /// </summary>
+    /// <summary>
+    /// The symbol is used implicitly (through reflection, serialization or the designer), so it is
+    /// not reported as unused.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public sealed class UsedImplicitlyAttribute : Attribute
+    {
+        public UsedImplicitlyAttribute(ImplicitUseKindFlags useKindFlags = ImplicitUseKindFlags.Default,
+            ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default)
+        {
+            UseKindFlags = useKindFlags;
+            TargetFlags = targetFlags;
+        }
+
+        public ImplicitUseKindFlags UseKindFlags { get; private set; }
+
+        public ImplicitUseTargetFlags TargetFlags { get; private set; }
+    }
+
+    /// <summary>
+    /// The value of the marked element may be null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Delegate, AllowMultiple = false, Inherited = true)]
+    public sealed class CanBeNullAttribute : Attribute
+    { }
+
+    /// <summary>
+    /// The value of the marked element is never null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Delegate, AllowMultiple = false, Inherited = true)]
+    public sealed class NotNullAttribute : Attribute
+    { }
+
     [AttributeUsage(AttributeTargets.Parameter, AllowMultiple = false, Inherited = true)]
     public sealed class InvokerParameterNameAttribute : Attribute
     { }
@@ -134,6 +167,13 @@ namespace MainProg.Properties
     /// Marker attributes carry no data; only their presence on a parameter or member matters to the
     /// analysis.
     /// </summary>
+    /// <summary>
+    /// The marked parameter names a path in the project.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public class PathReferenceAttribute : Attribute
+    { }
+
     [AttributeUsage(AttributeTargets.Parameter)]
     public sealed class AspMvcMasterAttribute : Attribute
     { }

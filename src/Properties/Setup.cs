@@ -202,7 +202,6 @@ namespace WindowsInstaller
 {
 	[ComImport]
 	[Guid("000C109D-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Database
 	{
@@ -224,7 +223,6 @@ namespace WindowsInstaller
 	[ComImport]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[Guid("000C1090-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	public interface Installer
 	{
 		[DispId(6)]
@@ -237,6 +235,11 @@ namespace WindowsInstaller
 			[DispId(6)]
 			set;
 		}
+
+		[MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig)]
+		[DispId(1)]
+		[return: MarshalAs(UnmanagedType.Interface)]
+		Record CreateRecord([In] int Count);
 
 		[MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig)]
 		[DispId(2)]
@@ -269,7 +272,6 @@ namespace WindowsInstaller
 		[return: MarshalAs(UnmanagedType.Interface)]
 		StringList get_RelatedProducts([In][MarshalAs(UnmanagedType.BStr)] string UpgradeCode);
 	}
-	[TypeIdentifier("000c1092-0000-0000-c000-000000000046", "WindowsInstaller.MsiDoActionStatus")]
 	public enum MsiDoActionStatus
 	{
 		msiDoActionStatusNoAction,
@@ -281,7 +283,6 @@ namespace WindowsInstaller
 		msiDoActionStatusWrongState,
 		msiDoActionStatusBadActionData
 	}
-	[TypeIdentifier("000c1092-0000-0000-c000-000000000046", "WindowsInstaller.MsiInstallState")]
 	public enum MsiInstallState
 	{
 		msiInstallStateNotUsed = -7,
@@ -298,7 +299,6 @@ namespace WindowsInstaller
 		msiInstallStateSource = 4,
 		msiInstallStateDefault = 5
 	}
-	[TypeIdentifier("000c1092-0000-0000-c000-000000000046", "WindowsInstaller.MsiOpenDatabaseMode")]
 	public enum MsiOpenDatabaseMode
 	{
 		msiOpenDatabaseModeReadOnly,
@@ -308,7 +308,6 @@ namespace WindowsInstaller
 		msiOpenDatabaseModeCreateDirect,
 		msiOpenDatabaseModePatchFile = 32
 	}
-	[TypeIdentifier("000c1092-0000-0000-c000-000000000046", "WindowsInstaller.MsiUILevel")]
 	public enum MsiUILevel
 	{
 		msiUILevelNoChange,
@@ -323,7 +322,6 @@ namespace WindowsInstaller
 		msiUILevelSourceResOnly = 256
 	}
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("000C1093-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Record
@@ -352,7 +350,6 @@ namespace WindowsInstaller
 		}
 	}
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("000C109E-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Session
@@ -388,7 +385,6 @@ namespace WindowsInstaller
 	[Guid("000C1095-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[DefaultMember("Item")]
-	[TypeIdentifier]
 	public interface StringList : IEnumerable
 	{
 		[MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig)]
@@ -397,7 +393,6 @@ namespace WindowsInstaller
 		new IEnumerator GetEnumerator();
 	}
 	[ComImport]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[Guid("000C109B-0000-0000-C000-000000000046")]
 	public interface SummaryInfo
@@ -419,7 +414,6 @@ namespace WindowsInstaller
 	}
 	[ComImport]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	[TypeIdentifier]
 	[Guid("000C109C-0000-0000-C000-000000000046")]
 	public interface View
 	{
