@@ -57,7 +57,7 @@ namespace MainProg
         {
             ProdDataFile?.Dispose();
             ProdDataFile = new ProdDataFileApp(LogProdDataFileEvent);
-            if (ProdDataFile.ReadConfigrationDsFromXmlFile(Program.SoftwareApplicationsAndGroupsFile, true))
+            if (ProdDataFile.ReadConfigrationDsFromXmlFile(Program.SoftwareApplicationsAndGroupsFile, false))
                 return true;
             ProdDataFile.Dispose();
             ProdDataFile = null;
