@@ -126,10 +126,12 @@ namespace MainProg
 
         /// <summary>
         /// Reads the installed versions of every product from the Windows Installer, then sets the
-        /// upgrade status of each product.
+        /// upgrade status of each product against the packages on the medium.
         /// </summary>
         internal void CheckInstalledMelvenixApplications()
         {
+            InitMelvenixInstallerPackages(false);
+            Program.GetAllProductPackagesProductCodesFromMedia();
             Installer installer = Program.Msinstaller;
             foreach (InstallPackages product in MelvenixInstPkgs)
             {
