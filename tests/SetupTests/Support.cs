@@ -129,6 +129,30 @@ namespace SetupTests
         }
 
         /// <summary>
+        /// Runs a test with SoftwareProducts.xml of the medium changed by edit, then puts the
+        /// shipped file back.
+        /// </summary>
+        internal static void WithConfiguration(Action<XDocument> edit, Action test)
+        {
+            string file = Path.Combine(AppFolder, "SoftwareProducts.xml");
+            string shipped = File.ReadAllText(file);
+            XDocument configuration = XDocument.Parse(shipped);
+            edit(configuration);
+            configuration.Save(file);
+            try
+            {
+                test();
+            }
+            finally
+            {
+                File.WriteAllText(file, shipped);
+            }
+        }
+
+        internal static XElement Row(XDocument configuration, string table, string column, string value) =>
+            configuration.Root.Elements(table).First(o => (string)o.Element(column) == value);
+
+        /// <summary>
         /// Program's state as Main makes it before the dialogs: the output, the configuration of the
         /// medium, the parsed arguments and the job queue.
         /// </summary>
