@@ -170,27 +170,46 @@ namespace SetupTests
         /// Runs an action that shows message boxes; each box is read and answered with the button
         /// of that text. Returns the texts of the boxes.
         /// </summary>
-        internal static List<string> AnswerMessageBoxes(Action action, string button = "OK")
+        internal static List<string> AnswerMessageBoxes(Action action, string button = "OK") => Drive(action, null, button).Messages;
+
+        /// <summary>
+        /// Runs an action that shows forms, as a user would: each dialog that appears (but the
+        /// splash) is handed to onForm on its own thread, and each message box is read and answered
+        /// with the button of that text. Returns the names of the dialogs and the texts of the boxes.
+        /// </summary>
+        internal static (List<string> Forms, List<string> Messages) Drive(Action action, Action<Form> onForm, string button = "OK")
         {
+            List<string> forms = new List<string>();
             List<string> texts = new List<string>();
+            HashSet<Form> seen = new HashSet<Form>();
             bool done = false;
             Thread watcher = new Thread(() =>
             {
                 while (!Volatile.Read(ref done))
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().ToList().Where(o => o.GetType().Name == "MessageBoxForm" && o.Visible))
-                        box.Invoke((Action)(() =>
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList().Where(o => o.Visible && !(o is FormSplash) && !seen.Contains(o)))
+                    {
+                        if (form.GetType().Name != "MessageBoxForm")
                         {
-                            Type type = box.GetType();
-                            string text = (string)type.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                            Button[] buttons = (Button[])type.GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                            seen.Add(form);
+                            lock (forms)
+                                forms.Add(form.GetType().Name);
+                            form.BeginInvoke((Action)(() => onForm(form)));
+                            continue;
+                        }
+                        form.Invoke((Action)(() =>
+                        {
+                            Type type = form.GetType();
+                            string text = (string)type.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                            Button[] buttons = (Button[])type.GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                             Button answer = buttons.FirstOrDefault(o => o != null && o.Text == button);
-                            if (answer == null || !box.Visible)
+                            if (answer == null || !form.Visible)
                                 return;
                             lock (texts)
                                 texts.Add(text);
                             answer.PerformClick();
                         }));
+                    }
                     Thread.Sleep(100);
                 }
             });
@@ -204,8 +223,21 @@ namespace SetupTests
                 Volatile.Write(ref done, true);
                 watcher.Join();
             }
-            return texts;
+            return (forms, texts);
         }
+
+        internal static void Click(Form form, string buttonName) => ((Button)form.Controls.Find(buttonName, true).Single()).PerformClick();
+
+        /// <summary>
+        /// Runs Program's dialogs in their order, from the splash on.
+        /// </summary>
+        internal static void LoopDialogs() => typeof(Program).GetMethod("LoopDialogs", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+        /// <summary>
+        /// Installs a package of the medium with the stand-in's msiexec.
+        /// </summary>
+        internal static void Install(string name) =>
+            Assert.Equal(0, Run("msiexec.exe", AppFolder, "/i", Path.Combine(AppFolder, name.Replace(" ", ""), name.Replace(" ", "") + ".msi")).ExitCode);
 
         /// <summary>
         /// Shows a form and lets it run until the condition holds.
