@@ -110,21 +110,57 @@ namespace SetupTests
                 .Select(file => XDocument.Load(file).Root.Elements("value").ToDictionary(o => (string)o.Attribute("name"), o => o.Value))
                 .Select(values => values["DisplayName"] + " " + values["DisplayVersion"]).OrderBy(o => o).ToArray();
 
-        internal static (int ExitCode, string Output) Run(string fileName, string workingDirectory, params string[] arguments)
+        internal static (int ExitCode, string Output) Run(string fileName, string workingDirectory, params string[] arguments) =>
+            Run(new ProcessStartInfo(fileName, string.Join(" ", arguments.Select(o => "\"" + o + "\""))) { WorkingDirectory = workingDirectory });
+
+        private static (int ExitCode, string Output) Run(ProcessStartInfo startInfo)
         {
-            ProcessStartInfo startInfo = new ProcessStartInfo(fileName, string.Join(" ", arguments.Select(o => "\"" + o + "\"")))
-            {
-                WorkingDirectory = workingDirectory,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
+            startInfo.UseShellExecute = false;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.RedirectStandardError = true;
             using (Process process = Process.Start(startInfo))
             {
-                string error = process.StandardError.ReadToEndAsync().Result;
+                var error = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                return (process.ExitCode, output + error);
+                return (process.ExitCode, output + error.Result);
+            }
+        }
+
+        /// <summary>
+        /// Starts setup.exe as a process with the README's start command, on a medium, in the
+        /// stand-in root of this test run. Each message box it shows is closed with its default
+        /// button, and its caption is returned.
+        /// </summary>
+        internal static (int ExitCode, string Output, List<string> Boxes) RunSetup(string medium, params string[] arguments)
+        {
+            ProcessStartInfo startInfo = new ProcessStartInfo("bash", string.Join(" ", new[] { Path.Combine(RepoRoot, "stubs", "run-setup") }.Concat(arguments).Select(o => "\"" + o + "\"")));
+            startInfo.EnvironmentVariables["MEDIUM"] = medium;
+            startInfo.EnvironmentVariables["STANDIN_ROOT"] = Root;
+            List<string> boxes = new List<string>();
+            bool done = false;
+            Thread watcher = new Thread(() =>
+            {
+                while (!Volatile.Read(ref done))
+                {
+                    foreach (string window in Run("xdotool", Root, "search", "--name", "^MELVENIX - Software Installer").Output.Split('\n').Where(o => o.All(char.IsDigit) && o.Length > 0))
+                    {
+                        boxes.Add(Run("xdotool", Root, "getwindowname", window).Output.Trim());
+                        Run("xdotool", Root, "key", "--window", window, "Return");
+                    }
+                    Thread.Sleep(300);
+                }
+            });
+            watcher.Start();
+            try
+            {
+                var (exitCode, output) = Run(startInfo);
+                return (exitCode, output, boxes);
+            }
+            finally
+            {
+                Volatile.Write(ref done, true);
+                watcher.Join();
             }
         }
 
