@@ -262,7 +262,18 @@ namespace SetupTests
             return (forms, texts);
         }
 
-        internal static void Click(Form form, string buttonName) => ((Button)form.Controls.Find(buttonName, true).Single()).PerformClick();
+        internal static void Click(Form form, string buttonName) => Control<Button>(form, buttonName).PerformClick();
+
+        internal static T Control<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        /// <summary>
+        /// Calls a private event handler or member of a form, as the event would.
+        /// </summary>
+        internal static object Call(object target, string method, params object[] arguments) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+
+        internal static T Field<T>(object target, string field) =>
+            (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 
         /// <summary>
         /// Runs Program's dialogs in their order, from the splash on.
