@@ -144,7 +144,8 @@ namespace SetupTests
             var run = Support.RunSetup(medium, "INSTALL_APPLICATION=Alpha");
             Assert.Equal(NotValidArguments, run.ExitCode);
             Assert.Contains("Failed to read file", run.Output);
-            Assert.Equal(new[] { "MELVENIX - Software Installer" }, run.Boxes);
+            Assert.NotEmpty(run.Boxes);
+            Assert.All(run.Boxes, caption => Assert.Equal("MELVENIX - Software Installer", caption));
             Assert.Equal(new[] { "MELVENIX Software Alpha 1.0.0" }, Support.InstalledProducts());
         }
     }

@@ -138,12 +138,15 @@ namespace SetupTests
             startInfo.EnvironmentVariables["MEDIUM"] = medium;
             startInfo.EnvironmentVariables["STANDIN_ROOT"] = Root;
             List<string> boxes = new List<string>();
+            Func<string[]> windows = () => Run("xdotool", Root, "search", "--name", "^MELVENIX - Software Installer").Output
+                .Split('\n').Where(o => o.Length > 0 && o.All(char.IsDigit)).ToArray();
+            HashSet<string> seen = new HashSet<string>(windows());
             bool done = false;
             Thread watcher = new Thread(() =>
             {
                 while (!Volatile.Read(ref done))
                 {
-                    foreach (string window in Run("xdotool", Root, "search", "--name", "^MELVENIX - Software Installer").Output.Split('\n').Where(o => o.All(char.IsDigit) && o.Length > 0))
+                    foreach (string window in windows().Where(seen.Add))
                     {
                         boxes.Add(Run("xdotool", Root, "getwindowname", window).Output.Trim());
                         Run("xdotool", Root, "key", "--window", window, "Return");
