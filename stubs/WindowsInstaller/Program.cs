@@ -1,4 +1,4 @@
-// Stand-in for the command line of msiexec.exe, which bin/msiexec.exe starts: "/i package
+// Stand-in for the command line of msiexec.exe, which system32/msiexec.exe starts: "/i package
 // NAME=value ... /qb|/qn" registers the package as installed and "/x {ProductCode}" removes it; no
 // files are laid down. See README, "Stand-ins".
 using System;
