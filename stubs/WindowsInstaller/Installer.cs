@@ -193,7 +193,7 @@ namespace StandIn
             get
             {
                 long neededBytes = _database.Query("SELECT `FileSize` FROM `File`").Sum(row => long.Parse(row[0]));
-                DirectoryInfo folder = new DirectoryInfo(Path.GetFullPath(this["INSTALLDIR"].Replace('\\', '/')));
+                DirectoryInfo folder = new DirectoryInfo(Path.GetFullPath(this["INSTALLDIR"].Replace('\\', '/') + "/"));
                 while (!folder.Exists)
                     folder = folder.Parent;
                 return new DriveInfo(folder.FullName).AvailableFreeSpace >= neededBytes;
