@@ -416,8 +416,8 @@ namespace MainProg
             GetProductGroupsTreeNodes();
             FolderTreeD.SetNewStateOnSubNodes(folderTreeD1.Nodes, true, false, false);
             SaveAllSelectedApplicationsInJobsInQueue();
-            ListBoxdescriptionClear();
             InitializeFolderTreeD1();
+            ListBoxdescriptionClear();
             ListBoxDescriptionXAdd(Color.Black, "No application is selected for install/upgrade.");
             ListBoxdescriptionRefresh();
         }

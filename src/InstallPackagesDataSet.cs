@@ -47,8 +47,6 @@ namespace MainProg
 
             public int Count => Rows.Count;
 
-            public TRow this[int index] => (TRow)Rows[index];
-
             public IEnumerator<TRow> GetEnumerator() => Rows.Cast<TRow>().GetEnumerator();
 
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -20,9 +20,6 @@ namespace MainProg.Properties
     }
 
     /// <summary>
-    /// Marks a string parameter that must name one of the calling method's parameters.
-    /// </summary>
-    /// <summary>
     /// The symbol is used implicitly (through reflection, serialization or the designer), so it is
     /// not reported as unused.
     /// </summary>
@@ -55,6 +52,9 @@ namespace MainProg.Properties
     public sealed class NotNullAttribute : Attribute
     { }
 
+    /// <summary>
+    /// Marks a string parameter that must name one of the calling method's parameters.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Parameter, AllowMultiple = false, Inherited = true)]
     public sealed class InvokerParameterNameAttribute : Attribute
     { }
@@ -164,16 +164,16 @@ namespace MainProg.Properties
     }
 
     /// <summary>
-    /// Marker attributes carry no data; only their presence on a parameter or member matters to the
-    /// analysis.
-    /// </summary>
-    /// <summary>
     /// The marked parameter names a path in the project.
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]
     public class PathReferenceAttribute : Attribute
     { }
 
+    /// <summary>
+    /// Marker attributes carry no data; only their presence on a parameter or member matters to the
+    /// analysis.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]
     public sealed class AspMvcMasterAttribute : Attribute
     { }

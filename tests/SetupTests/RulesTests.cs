@@ -97,6 +97,7 @@ namespace SetupTests
         [Fact]
         public void RegistryConditionComparesVersionsNumbersAndText()
         {
+            Support.StartProgram();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\MELVENIX Condition"))
             {
                 key.SetValue("Version", "2.10");

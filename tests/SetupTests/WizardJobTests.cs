@@ -41,6 +41,7 @@ namespace SetupTests
                 Support.Click(form, "buttonClearAll");
                 Assert.Equal(0, JobsInQueueQ.Count());
                 Assert.False(form.buttonNext.Enabled);
+                Assert.Equal("No application is selected for install/upgrade.", Description(form));
 
                 TreeNode structure = form.folderTreeD1.Nodes.Cast<TreeNode>().Single(o => o.Text == "MELVENIX Software Structure");
                 ProductNode beta = structure.Nodes.OfType<ProductNode>().Single(o => o.Text == "MELVENIX Software Beta");
