@@ -111,6 +111,9 @@ namespace MainProg
                         if (p != null)
                         {
                             p.WaitForExit();
+                            // A failing command is the product's last, as on the worker thread.
+                            if (p.ExitCode != 0 && p.ExitCode != 1641 && p.ExitCode != 3010)
+                                lastJobForThisProduct = true;
                             this.GetProcessExitStatus(p.ExitCode, lastJobForThisProduct, applicationToInstall.Install);
                         }
                     }
@@ -122,7 +125,7 @@ namespace MainProg
                     else
                         Program.writeToOutput.WriteLine("");
                 }
-                if (bIOutOfDiskSpace)
+                if (bIOutOfDiskSpace || lastJobForThisProduct)
                     break;
             }
         }
@@ -221,8 +224,8 @@ namespace MainProg
             bool lastJobForThisProduct = false;
             bool rotateArrow = true;
 
-            // Runs on the worker thread, one command at a time; the loop ends early only on a
-            // disk-space failure.
+            // Runs on the worker thread, one command at a time; the loop ends early on a
+            // disk-space failure or a failing command.
             foreach (ProcessStartInfo info in m_td.JobItemInWork.SetupCommands.ProcessStartInfo)
             {
                 if (m_td.JobItemInWork.SetupCommands.ProcessStartInfo.IndexOf(info) == (m_td.JobItemInWork.SetupCommands.ProcessStartInfo.Count - 1))
@@ -259,9 +262,9 @@ namespace MainProg
                     else
                     {
                         Process p = Process.Start(info);
-                        // Poll every 400 ms and rotate the job icon while the installer runs; only
-                        // the first rotation initialises the icon.
-                        while (p != null && !p.HasExited)
+                        // Poll every 400 ms and rotate the job icon until the installer has exited;
+                        // only the first rotation initialises the icon.
+                        while (p != null)
                         {
                             m_form.Invoke(m_td.m_DelegateRotateProductIconOnJobList, lastJobForThisProduct, rotateArrow);
                             rotateArrow = false;
@@ -283,15 +286,20 @@ namespace MainProg
                                 // exitCode stays 0 if the process was never started, which is then
                                 // reported as success.
                                 exitCode = p.ExitCode;
+                                break;
                             }
                         }
                         m_form.Invoke(m_td.m_DelegateGetProcessExitStatus, exitCode, lastJobForThisProduct, m_td.JobItemInWork.Install);
+                        p?.Dispose();
                     }
                 }
                 catch (Exception ex)
                 {
                     // When the form cannot take the message, it is shown in a message box instead.
-                    if (m_form.IsAccessible)
+                    // A command that cannot start fails the product and ends its commands.
+                    lastJobForThisProduct = true;
+                    Program.BAnyInstallerErrors = true;
+                    if (m_form.IsHandleCreated)
                     {
                         m_form.Invoke(m_td.m_UpdateJobStatus, m_td.JobItemInWork.JobProductNameThisSetup + ", install failed: " + ex.Message);
                     }
@@ -300,7 +308,7 @@ namespace MainProg
                         MessageBox.Show(ex.Message);
                     }
                 }
-                if (bIsOutOfDiskSpace)
+                if (bIsOutOfDiskSpace || lastJobForThisProduct)
                     break;
             }
             // The summary is shown after the last job or when the queue has been stopped.

@@ -137,7 +137,7 @@ namespace MainProg
 
           // This compares the value against the folder currently stored for 64-bit, not against
           // its default.
-          if (_appUserData.SelectedRootFolder64Bits.Equals(value, StringComparison.InvariantCultureIgnoreCase))
+          if (string.Equals(_appUserData.SelectedRootFolder64Bits, value, StringComparison.InvariantCultureIgnoreCase))
           {
             MessageBox.Show("You cannot use the same folder for 32 and 64-bit applications",
               ApplicationConfigs.DialogProductText);
@@ -200,7 +200,7 @@ namespace MainProg
             return;
           }
 
-          if (_appUserData.SelectedRootFolder32Bits.Equals(value, StringComparison.InvariantCultureIgnoreCase))
+          if (string.Equals(_appUserData.SelectedRootFolder32Bits, value, StringComparison.InvariantCultureIgnoreCase))
           {
             MessageBox.Show("You cannot use the same folder for 32 and 64-bit applications",
               ApplicationConfigs.DialogProductText);
@@ -237,12 +237,12 @@ namespace MainProg
 
     internal bool IsSelectedRootFolder32BitsDefault()
     {
-      return SelectedRootFolder32Bits.Equals(DefaultDestFolder32Bits, StringComparison.InvariantCultureIgnoreCase);
+      return string.Equals(SelectedRootFolder32Bits, DefaultDestFolder32Bits, StringComparison.InvariantCultureIgnoreCase);
     }
 
     internal bool IsSelectedRootFolder64BitsDefault()
     {
-      return SelectedRootFolder64Bits.Equals(DefaultDestFolder64Bits, StringComparison.InvariantCultureIgnoreCase);
+      return string.Equals(SelectedRootFolder64Bits, DefaultDestFolder64Bits, StringComparison.InvariantCultureIgnoreCase);
     }
 
     /// <summary>
@@ -354,10 +354,10 @@ namespace MainProg
     /// </summary>
     internal void SaveSettings()
     {
-      // Skips the write when the last save did not reach the file and the in-memory data still
-      // differs from the file copy.
-      if (!NewAppUserDataSavedInFile
-          && !_appUserData.Equals(_appUserDataReadFromFile))
+      // Skips the write when the last save reached the file and the in-memory data still equals
+      // the file copy.
+      if (NewAppUserDataSavedInFile
+          && _appUserData.Equals(_appUserDataReadFromFile))
       {
         return;
       }

@@ -26,9 +26,9 @@ namespace MainProg
             // Two settings are equal when all three folders match, ignoring case under the
             // invariant culture.
             return (
-                SelectedWorkspaceFolder.Equals(other.SelectedWorkspaceFolder, StringComparison.InvariantCultureIgnoreCase) &&
-                SelectedRootFolder32Bits.Equals(other.SelectedRootFolder32Bits, StringComparison.InvariantCultureIgnoreCase) &&
-                SelectedRootFolder64Bits.Equals(other.SelectedRootFolder64Bits, StringComparison.InvariantCultureIgnoreCase));
+                string.Equals(SelectedWorkspaceFolder, other.SelectedWorkspaceFolder, StringComparison.InvariantCultureIgnoreCase) &&
+                string.Equals(SelectedRootFolder32Bits, other.SelectedRootFolder32Bits, StringComparison.InvariantCultureIgnoreCase) &&
+                string.Equals(SelectedRootFolder64Bits, other.SelectedRootFolder64Bits, StringComparison.InvariantCultureIgnoreCase));
         }
 
         #endregion

@@ -46,9 +46,10 @@ namespace MainProg
       try
       {
         SesamDorVversion newDorVversion;
-        // TryParse returns false on bad input and does not throw, so unparsed text gives the first
-        // member, D_version. The catch only covers an ArgumentException.
-        Enum.TryParse(statusString, out newDorVversion);
+        // TryParse returns false on bad input and does not throw; unparsed text gives noneDorV. The
+        // catch only covers an ArgumentException.
+        if (!Enum.TryParse(statusString, out newDorVversion))
+          return SesamDorVversion.noneDorV;
         return newDorVversion;
       }
       catch (ArgumentException e)
@@ -473,8 +474,8 @@ namespace MainProg
     public string ErrorMessages => _errorMessage;
 
     /// <summary>
-    /// The error count and messages are static and are never reset here, so they build up across
-    /// reads and across instances.
+    /// The error count and messages are static; each read starts them again, so they hold the
+    /// errors of the latest read.
     /// </summary>
     private static void ValidationCallBack(object sender, System.Xml.Schema.ValidationEventArgs args)
     {
@@ -487,6 +488,8 @@ namespace MainProg
     [UsedImplicitly]
     public bool ReadPackageConfigrationFromXmlFile(string xmlFileName)
     {
+      _errorsCount = 0;
+      _errorMessage = "";
       packageContets = new PackageContents();
       XmlSerializer xmlSerializer = Program.CreateDefaultXmlSerializer(typeof(PackageContents));
       xmlSerializer.UnknownNode += Serializer_UnknownNode;
@@ -525,8 +528,8 @@ namespace MainProg
             }
             catch (Exception exc)
             {
-              // This throws if the instance was built without a logEventHandler.
-              logEventHandler.LogError("Failed to read file:\n" + 
+              // An instance built without a logEventHandler only returns false.
+              logEventHandler?.LogError("Failed to read file:\n" + 
                                        xmlFileName + "\n\n" + 
                                        exc.Message);
               return false;

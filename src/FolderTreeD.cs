@@ -276,13 +276,14 @@ namespace MainProg
             job.ProductIndex = instPkg.ProductIndex;
             job.ProdCategory = instPkg.Info.ProdCategory;
             job.InstallAction = JobItemInWork.InstallAction.Install;
-            // A downgrade is checked last, so a minor upgrade without a higher revision ends as
-            // Downgrade even when it has the same revision.
+            // A minor upgrade with the same or a higher revision is an Upgrade, one with a lower
+            // revision a Downgrade.
             if (instPkg.Info.NodeProp.ProductMinorUpgradeSameRevision || instPkg.Info.NodeProp.ProductMinorUpgradeHigherRevision)
             {
                 job.InstallAction = JobItemInWork.InstallAction.Upgrade;
             }
-            if (instPkg.Info.NodeProp.ProductMinorUpgrade && !instPkg.Info.NodeProp.ProductMinorUpgradeHigherRevision)
+            if (instPkg.Info.NodeProp.ProductMinorUpgrade && !instPkg.Info.NodeProp.ProductMinorUpgradeHigherRevision
+                && !instPkg.Info.NodeProp.ProductMinorUpgradeSameRevision)
             {
                 job.InstallAction = JobItemInWork.InstallAction.Downgrade;
             }

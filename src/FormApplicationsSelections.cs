@@ -691,7 +691,7 @@ namespace MainProg
             }
 
             float formGraphicsDpiFactor = e.Graphics.DpiX / 96;
-            // A new font is created on every draw call and never disposed.
+            // A new font is created on every draw call and disposed at its end.
             var textFont = new Font("Microsoft Sans Serif", 8.25F / formGraphicsDpiFactor, FontStyle.Regular, GraphicsUnit.Point, 0);
             SizeF stringSize = e.Graphics.MeasureString(e.Node.Text, textFont);
             var w = stringSize.Width;
@@ -718,6 +718,7 @@ namespace MainProg
 
                 e.Graphics.DrawIcon(((ProductGroupNode)e.Node).ProductGroupIcon, rectangle);
             }
+            textFont.Dispose();
         }
 
 
@@ -781,8 +782,7 @@ namespace MainProg
                     lineColor = Color.Blue;
                 }
                 else {
-                    // HasFlag with two combined flags is true only when both flags are set.
-                    if (includedApplication.PackageStatus.HasFlag(CreatedPackageConfiguration.PkgStatusValue.InAcceptance | CreatedPackageConfiguration.PkgStatusValue.NoMatchForSearchCriteria)) {
+                    if ((includedApplication.PackageStatus & (CreatedPackageConfiguration.PkgStatusValue.InAcceptance | CreatedPackageConfiguration.PkgStatusValue.NoMatchForSearchCriteria)) != 0) {
                         lineColor = Color.DarkGoldenrod;
                     }
                     else {

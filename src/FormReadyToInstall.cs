@@ -261,6 +261,7 @@ namespace MainProg
                  !ThreadDel.BreakInstallLoop))
             {
                 Close();
+                return;
             }
             // A click during a running install only requests a stop. The loop checks
             // BreakInstallLoop when the current item finishes, in ThreadFinished.

@@ -30,6 +30,8 @@ public class FormUninstall : Form
     // the first StartToDoJobs call.
     ThreadDel.m_DelegateGetProcessExitStatus = ThreadDel.GetProcessExitStatus;
 
+    ThreadDel.m_UpdateJobStatus = ThreadDel.UpdateJobStatus;
+
     ThreadDel.m_DelegateGetInstallSummary = GetInstallSummary;
 
     ThreadDel.m_DelegateTreadFinished = TreadFinished;
@@ -318,6 +320,7 @@ public class FormUninstall : Form
       (ThreadDel.RunInstallActionStarted && Program.JobsInQueueQ.Count() == 0 && !ThreadDel.BreakInstallLoop))
     {
       Close();
+      return;
     }
 
     // Running and not paused: this click is a stop request, which takes effect once the current

@@ -126,10 +126,10 @@ namespace MainProg {
                         WindowsInstaller.View arpViewParentDirectory = msiDb.OpenView("SELECT Directory_Parent FROM Directory WHERE Directory = '" + strMSIvariable + "'");
                         arpViewParentDirectory.Execute();
                         WindowsInstaller.Record recParent = arpViewParentDirectory.Fetch();
+                        arpViewParentDirectory.Close();
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(arpViewParentDirectory)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpViewParentDirectory);
                         if (recParent != null) {
                             string directoryParent = recParent[1].Trim();
-                            arpViewParentDirectory.Close();
-                            if (System.Runtime.InteropServices.Marshal.IsComObject(arpViewParentDirectory)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(arpViewParentDirectory);
                             if (directoryParent.Equals("INSTALLDIR") && Directory.Exists(InstallLocation)) {
                                 DirectoryInfo parentDir = new DirectoryInfo(InstallLocation).Parent;
                                 if (parentDir == null) break;
@@ -224,8 +224,8 @@ namespace MainProg {
 
             public int CompareTo(ProductVersion_3 other) {
                 if (_ProductVersion.Revision == -1 || other._ProductVersion.Revision == -1) {
-                    return new Version(_ProductVersion.Major, _ProductVersion.Minor, _ProductVersion.Build)
-                            .CompareTo(new Version(other._ProductVersion.Major, other._ProductVersion.Minor, other._ProductVersion.Build));
+                    return new Version(_ProductVersion.Major, _ProductVersion.Minor, Math.Max(_ProductVersion.Build, 0))
+                            .CompareTo(new Version(other._ProductVersion.Major, other._ProductVersion.Minor, Math.Max(other._ProductVersion.Build, 0)));
                 }
 
                 return _ProductVersion.CompareTo(other._ProductVersion);
@@ -236,8 +236,8 @@ namespace MainProg {
             /// ignored.
             /// </summary>
             public bool VersionMajorUpgradeComparedTo(ProductVersion_3 other) {
-                int comp = new Version(_ProductVersion.Major, _ProductVersion.Minor, _ProductVersion.Build)
-                        .CompareTo(new Version(other._ProductVersion.Major, other._ProductVersion.Minor, other._ProductVersion.Build));
+                int comp = new Version(_ProductVersion.Major, _ProductVersion.Minor, Math.Max(_ProductVersion.Build, 0))
+                        .CompareTo(new Version(other._ProductVersion.Major, other._ProductVersion.Minor, Math.Max(other._ProductVersion.Build, 0)));
                 return comp != 0;
             }
 

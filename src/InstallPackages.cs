@@ -581,22 +581,19 @@ namespace MainProg
 
         internal static string MsiGetProperty(MsiDbOject msiDb, string getThisPropertyValue)
         {
+            WindowsInstaller.View getProductCodeView = null;
             try
             {
                 WindowsInstaller.Record getPropertyParameter = Program.Msinstaller.CreateRecord(1);
                 getPropertyParameter[1] = getThisPropertyValue;
                 // The parameter marker keeps the property name out of the query text. Column 2 of
                 // the Property table holds the value.
-                WindowsInstaller.View getProductCodeView = msiDb.MsiDb.OpenView("SELECT * FROM Property WHERE Property = ?");
+                getProductCodeView = msiDb.MsiDb.OpenView("SELECT * FROM Property WHERE Property = ?");
                 getProductCodeView.Execute(getPropertyParameter);
                 // Fetch returns null when no such property exists. Indexing it then throws, and
                 // the catch turns that into a message box and an empty string.
                 WindowsInstaller.Record getProductCodeRecord = getProductCodeView.Fetch();
                 string getProductCodePropertyValue = getProductCodeRecord[2];
-                getProductCodeView.Close();
-                // The view is released at once so the COM object does not keep the MSI file open.
-                // The record objects are not released.
-                if (Marshal.IsComObject(getProductCodeView)) Marshal.FinalReleaseComObject(getProductCodeView);
                 return getProductCodePropertyValue;
             }
             catch (Exception ex)
@@ -605,6 +602,16 @@ namespace MainProg
                 // An empty string stands for failure; AddNewInstallPackage relies on it for
                 // ProductCode to skip the file.
                 return "";
+            }
+            finally
+            {
+                // The view is released, also after a failure, so the COM object does not keep the
+                // MSI file open. The record objects are not released.
+                if (getProductCodeView != null)
+                {
+                    getProductCodeView.Close();
+                    if (Marshal.IsComObject(getProductCodeView)) Marshal.FinalReleaseComObject(getProductCodeView);
+                }
             }
 
         }
@@ -1070,10 +1077,7 @@ namespace MainProg
                             if (this.InstnewPackage.Find(
                                 delegate (InstallPackage o)
                                 {
-                                    // This compares object references, not version values, so it
-                                    // only matches when both sides hold the same ProductVersion_3
-                                    // instance.
-                                    return o.ProductVersion == installedPackageCurrent.ProductVersion;
+                                    return o.ProductVersion.CompareTo(installedPackageCurrent.ProductVersion) == 0;
                                 }
                                 ) != null)
                             {

@@ -61,6 +61,7 @@ namespace MainProg {
             InstallPackages existingProduct = Program.AppConfig.MelvenixInstPkgs.Find(o => o.productNameIs(newProduct.ProductName));
             if (existingProduct == null) {
                 _otherErrors += "\nProduct does not exist: " + newProduct.ProductName;
+                return false;
             } else {
                 if (existingProduct.InstalledPackages.Count == 0) {
                     _otherErrors += "\n No version of \"" + newProduct.ProductName + "\" is installed";

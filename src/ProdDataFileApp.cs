@@ -94,6 +94,7 @@ namespace MainProg
             // On failure the dataset is set to null, except after a ConstraintException, which
             // falls through to the final check.
             try {
+                _importvalidationErrors.Clear();
                 XmlReaderSettings readSettings = new XmlReaderSettings {
                     ConformanceLevel = ConformanceLevel.Auto,
                     CheckCharacters = true,

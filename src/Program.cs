@@ -35,7 +35,7 @@ namespace MainProg
         internal static bool UninstallApplicationIsMissing = false;
         internal static bool OutOfDiscSpace = false;
         private static bool _licenseAgreementCheckstate;
-        private static bool _bAllSelectedApplicationsExistInSetupFolder;
+        private static bool _bAllSelectedApplicationsExistInSetupFolder = true;
         internal static bool BShowAllApplicationsGroupInSelectionDialog;
 
         internal static Utils.JobsQueue JobsInQueueQ = null;
@@ -394,9 +394,8 @@ namespace MainProg
                         return SetReturnErrorlevel(ApplicationExitCodes.NotValidArguments);
                     }
 
-                    // This flag is reset to true by UseArguments, so it only carries a result when
-                    // the argument summary ran. If it never ran, the flag stays at its default of
-                    // false and this check returns Missingapplicationsetups.
+                    // This flag is set to false only by the argument summary, when an argument names
+                    // an application whose setup is missing.
                     if (!_bAllSelectedApplicationsExistInSetupFolder)
                         return SetReturnErrorlevel(ApplicationExitCodes.Missingapplicationsetups);
 
@@ -1032,8 +1031,9 @@ namespace MainProg
             // registered silently. Both the 32-bit and, on a 64-bit OS, the 64-bit system folders
             // are used. The process waits for each registration to finish.
             foreach (string cLSIDPath in cLSID_SubKeyPaths)
-                if (Registry.CurrentUser.OpenSubKey(cLSIDPath + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}") != null)
-                    Registry.CurrentUser.DeleteSubKeyTree(cLSIDPath + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
+                using (RegistryKey cLSIDKey = Registry.CurrentUser.OpenSubKey(cLSIDPath + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}"))
+                    if (cLSIDKey != null)
+                        Registry.CurrentUser.DeleteSubKeyTree(cLSIDPath + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
 
             const string infFile = "-s vbscript.dll";
             ProcessStartInfo procOutput = new ProcessStartInfo
@@ -1194,7 +1194,7 @@ namespace MainProg
             const StringComparison strCompare = StringComparison.InvariantCultureIgnoreCase;
             try
             {
-                RegistryKey sessionManagerRegistryKey = Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Control\\Session Manager");
+                using (RegistryKey sessionManagerRegistryKey = Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Control\\Session Manager"))
                 if (sessionManagerRegistryKey != null)
                 {
                     // The value name is matched ignoring case. A missing value means no reboot is
@@ -1606,6 +1606,7 @@ namespace MainProg
             internal static string ArgumentsUsedAndErrorMessages()
             {
                 string commandDescription = "";
+                _bAllSelectedApplicationsExistInSetupFolder = true;
                 foreach (CommandArgument nextArg in _arguments)
                 {
                     UseArguments(nextArg);
@@ -1676,10 +1677,6 @@ namespace MainProg
 
             internal static void UseArguments(CommandArgument nextArg)
             {
-                // The flag is reset to true for every argument, so only a failure in the last
-                // argument processed is kept.
-                _bAllSelectedApplicationsExistInSetupFolder = true;
-
                 switch (nextArg.Argument)
                 {
                     case ValidCommandArgs.UPDATE_ONLY_INSTALLED_APPLICATIONS:

@@ -252,7 +252,7 @@ namespace MainProg
                     return;
 
                 _jobInQueue.Insert(0, _processedItemInQueue.Last());
-                _processedItemInQueue.Remove(_processedItemInQueue.Last());
+                _processedItemInQueue.RemoveAt(_processedItemInQueue.Count - 1);
             }
 
             /// <summary>

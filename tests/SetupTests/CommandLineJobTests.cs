@@ -64,6 +64,13 @@ namespace SetupTests
             var run = Support.RunSetup(Support.NewMedium(), "INSTALL_APPLICATION_GROUP=Reporting");
             Assert.Equal(0, run.ExitCode);
             Assert.Equal(new[] { "MELVENIX Software Alpha 1.0.0", "MELVENIX Software Gamma 1.0.0" }, Support.InstalledProducts());
+
+            Support.ResetInstalledProducts();
+            string medium = Support.NewMedium();
+            Directory.Delete(Path.Combine(medium, "Gamma"), true);
+            var missing = Support.RunSetup(medium, "INSTALL_APPLICATION_GROUP=Reporting", "SKIP_REBOOT_CHECK");
+            Assert.Equal(21004 & 0xFF, missing.ExitCode);
+            Assert.Equal(new[] { "MELVENIX Software Alpha 1.0.0" }, Support.InstalledProducts());
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace SetupTests
             queue.RevertRemoveFirstItemInQueue();
             Assert.Equal(1, queue.Count());
             Assert.Equal(2, queue.Jobs[0].ProductIndex);
+            Assert.Equal(3, queue.NoOfProductsTotal);
         }
 
         [Fact]
@@ -85,6 +86,7 @@ namespace SetupTests
             Assert.True(new InstallPackage.ProductVersion_3("1.2.3.4").CompareTo(new InstallPackage.ProductVersion_3("1.2.3.5")) < 0);
             Assert.False(new InstallPackage.ProductVersion_3("1.2.3.1").VersionMajorUpgradeComparedTo(new InstallPackage.ProductVersion_3("1.2.3.9")));
             Assert.True(new InstallPackage.ProductVersion_3("1.2.3").VersionMajorUpgradeComparedTo(new InstallPackage.ProductVersion_3("1.2.4")));
+            Assert.True(new InstallPackage.ProductVersion_3("1.2").CompareTo(new InstallPackage.ProductVersion_3("1.2.1")) < 0);
         }
 
         private static InstallPackages ProductWithRegistryCondition(string condition)
@@ -134,15 +136,14 @@ namespace SetupTests
             Assert.True(written.WritePackageConfigrationToXmlFile(file));
 
             CreatedPackageConfiguration read = new CreatedPackageConfiguration(writeToOutput);
-            int errors = read.ErrorsCount;
             Assert.True(read.ReadPackageConfigrationFromXmlFile(file));
-            Assert.Equal(errors, read.ErrorsCount);
+            Assert.Equal(0, read.ErrorsCount);
             Assert.Equal(new DateTime(2026, 12, 1), read.CreationDate);
             Assert.Equal("Alpha 1.0.0", read.packageContets.includedApplication[0].productNameAndVersion);
 
             File.WriteAllText(file, File.ReadAllText(file).Replace("<packageStatus>", "<unknownField /><packageStatus>"));
             Assert.True(read.ReadPackageConfigrationFromXmlFile(file));
-            Assert.Equal(errors + 1, read.ErrorsCount);
+            Assert.Equal(1, read.ErrorsCount);
 
             File.WriteAllText(file, File.ReadAllText(file).Replace("<packageStatus>1<", "<packageStatus>high<"));
             Assert.Contains(Support.AnswerMessageBoxes(() => Assert.False(read.ReadPackageConfigrationFromXmlFile(file))),

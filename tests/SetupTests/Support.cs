@@ -57,7 +57,7 @@ namespace SetupTests
             return folder;
         }
 
-        private static void BuildPackage(string name, string version, string productCode, string upgradeCode)
+        internal static void BuildPackage(string name, string version, string productCode, string upgradeCode)
         {
             string output = Path.Combine(Packages, name + " " + version + ".msi");
             Run("wixl", Path.Combine(RepoRoot, "tests", "data"), "-D", "ProductCode=" + productCode, "-D", "ProductName=MELVENIX Software " + name,
@@ -132,7 +132,13 @@ namespace SetupTests
         /// stand-in root of this test run. Each message box it shows is closed with its default
         /// button, and its caption is returned.
         /// </summary>
-        internal static (int ExitCode, string Output, List<string> Boxes) RunSetup(string medium, params string[] arguments)
+        internal static (int ExitCode, string Output, List<string> Boxes) RunSetup(string medium, params string[] arguments) =>
+            RunSetup(medium, window => Run("xdotool", Root, "key", "--window", window, "Return"), arguments);
+
+        /// <summary>
+        /// As above, with each window of setup.exe handed to answer.
+        /// </summary>
+        internal static (int ExitCode, string Output, List<string> Boxes) RunSetup(string medium, Action<string> answer, params string[] arguments)
         {
             ProcessStartInfo startInfo = new ProcessStartInfo("bash", string.Join(" ", new[] { Path.Combine(RepoRoot, "stubs", "run-setup") }.Concat(arguments).Select(o => "\"" + o + "\"")));
             startInfo.EnvironmentVariables["MEDIUM"] = medium;
@@ -148,8 +154,10 @@ namespace SetupTests
                 {
                     foreach (string window in windows().Where(seen.Add))
                     {
-                        boxes.Add(Run("xdotool", Root, "getwindowname", window).Output.Trim());
-                        Run("xdotool", Root, "key", "--window", window, "Return");
+                        var name = Run("xdotool", Root, "getwindowname", window);
+                        if (name.ExitCode == 0)
+                            boxes.Add(name.Output.Trim());
+                        answer(window);
                     }
                     Thread.Sleep(300);
                 }

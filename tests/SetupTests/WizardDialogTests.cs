@@ -104,9 +104,13 @@ namespace SetupTests
         public void DestinationFoldersAreSavedAndAClashKeepsTheDialogOpen()
         {
             string userConfig = Path.Combine(Support.Root, "LocalAppData", "MELVENIX", "MELVENIX - Software Installer", "userconfig.config");
+            Directory.CreateDirectory(Path.GetDirectoryName(userConfig));
+            File.WriteAllText(userConfig, "<ApplicationSettingsUserData><SelectedRootFolder32Bits>C:\\Apps32\\</SelectedRootFolder32Bits></ApplicationSettingsUserData>");
             StartWithNothingInstalled();
             try
             {
+                // A file without some folders is saved again as a silent run saves it.
+                AppConfig.UserAppSettings.SaveSettings();
                 string folder64 = Path.Combine(Support.Root, "Apps64") + "\\";
                 using (FormDestinationFolders form = new FormDestinationFolders())
                 {
@@ -116,6 +120,15 @@ namespace SetupTests
                     Assert.Equal(NextDialog.ApplicationSelection, NextDlg);
                 }
                 Assert.Contains(folder64, File.ReadAllText(userConfig));
+
+                // A save that could not write the file does not keep the next one from writing.
+                File.Delete(userConfig);
+                Directory.CreateDirectory(userConfig);
+                AppConfig.UserAppSettings.SelectedWorkspaceFolder = Path.Combine(Support.Root, "Work");
+                Assert.Single(Support.AnswerMessageBoxes(AppConfig.UserAppSettings.SaveSettings));
+                Directory.Delete(userConfig);
+                AppConfig.UserAppSettings.SaveSettings();
+                Assert.Contains(Path.Combine(Support.Root, "Work"), File.ReadAllText(userConfig));
 
                 NextDlg = NextDialog.Finished;
                 using (FormDestinationFolders form = new FormDestinationFolders())

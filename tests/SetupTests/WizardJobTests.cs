@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using MainProg;
 using Xunit;
@@ -74,6 +75,7 @@ namespace SetupTests
             CreatedPackageConfiguration written = new CreatedPackageConfiguration("MELVENIX Package", "20261201");
             written.AddIncludedProduct("Alpha", "20261130", "Alpha 1.0.0", "1.0.0", 1, CreatedPackageConfiguration.SesamDorVversion.V_version, "{A}", "{B}");
             written.WritePackageConfigrationToXmlFile(file);
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<dorVversion>V_version</dorVversion>", ""));
             AppConfig.createdPackageConfiguarion = new CreatedPackageConfiguration(writeToOutput);
             AppConfig.createdPackageConfiguarion.ReadPackageConfigrationFromXmlFile(file);
             using (FormApplicationsSelections form = new FormApplicationsSelections())
@@ -81,7 +83,7 @@ namespace SetupTests
                 form.Show();
                 Support.Click(form, "buttonShowPackageContents");
                 Assert.Contains("Package: 'MELVENIX Package'", Description(form));
-                Assert.Contains("\tAlpha, 1.0.0", Description(form));
+                Assert.Contains("\tAlpha, 1.0.0", Description(form).Split('\n'));
             }
         }
 
@@ -133,6 +135,31 @@ namespace SetupTests
                 Support.ShowUntil(form, () => form.buttonStartAction.Text == "Finish");
                 Assert.Equal(3, Support.InstalledProducts().Length);
                 form.buttonStartAction.PerformClick();
+                Assert.False(form.ThreadDel.RunInstallActionStarted);
+            }
+        }
+
+        [Fact]
+        public void AMinorUpgradeIsQueuedAsAnUpgradeAndAFailedRemovalEndsIt()
+        {
+            Support.ResetInstalledProducts();
+            Support.Install("Alpha");
+            Support.BuildPackage("Alpha", "1.0.0", "{A1A1A1A1-0000-0000-0000-000000000001}", Support.AlphaUpgradeCode);
+            Support.PutPackage(Support.AppFolder, "Alpha", "1.0.0");
+            StartAndLoad();
+            using (FormApplicationsSelections selection = new FormApplicationsSelections())
+                Assert.Equal(JobItemInWork.InstallAction.Upgrade, JobsInQueueQ.Jobs.Single(o => o.ProductNameInThisSetup == "Alpha").InstallAction);
+
+            // The installed package is gone before the run, so removing it fails.
+            Support.ResetInstalledProducts();
+            using (FormReadyToInstall form = new FormReadyToInstall())
+            {
+                form.Show();
+                form.buttonStartAction.PerformClick();
+                Support.ShowUntil(form, () => form.buttonStartAction.Text == "Finish");
+                Assert.Equal(new[] { "MELVENIX Software Beta 1.0.0", "MELVENIX Software Gamma 1.0.0" }, Support.InstalledProducts());
+                Assert.True(BAnyInstallerErrors);
+                form.buttonStartAction.PerformClick();
             }
         }
 
@@ -165,6 +192,17 @@ namespace SetupTests
             }
             Assert.Equal(NextDialog.MaintenanceSelection, NextDlg);
             Assert.Empty(AppConfig.MelvenixInstPkgs.Single(o => o.productName == "MELVENIX Software Beta").InstalledPackages);
+
+            using (FormUninstall form = new FormUninstall())
+            {
+                form.Show();
+                form.treeViewInstalledApps.Nodes[0].Checked = true;
+                Button uninstall = Support.Control<Button>(form, "buttonNext");
+                uninstall.PerformClick();
+                Support.ShowUntil(form, () => uninstall.Text == "Finish");
+                uninstall.PerformClick();
+                Assert.False(form.ThreadDel.RunInstallActionStarted);
+            }
         }
 
         private static void NextOrCancel(Form form)
@@ -183,6 +221,15 @@ namespace SetupTests
             Support.StartProgram();
             Assert.Equal(new[] { "FormLicenseAgreement", "LicenseManagerConfig", "FormDestinationFolders", "FormApplicationsSelections" },
                 Support.Drive(Support.LoopDialogs, NextOrCancel).Forms);
+
+            // Started as a program and cancelled at the license agreement, the wizard ends with
+            // success: Cancel is clicked until the window is gone.
+            var wizard = Support.RunSetup(Support.NewMedium(), window =>
+            {
+                while (Support.Run("xdotool", Support.Root, "mousemove", "--window", window, "470", "364", "click", "1").ExitCode == 0)
+                    Thread.Sleep(500);
+            });
+            Assert.Equal(0, wizard.ExitCode);
         }
 
         [Fact]
