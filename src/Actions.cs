@@ -22,7 +22,7 @@ namespace MainProg
 
         internal JobItemInWork JobItemInWork = null;
         internal Thread m_WorkingThread = null;
-        internal DelegateAddJob m_DelegateGetProcessExitStatus = null;
+        internal DelegateGetProcessExitStatus m_DelegateGetProcessExitStatus = null;
         internal DelegateUpdateJobStatus m_UpdateJobStatus = null;
         public DelegateTraadFinished m_DelegateTreadFinished = null;
         public DelegateGetInstallSummary m_DelegateGetInstallSummary = null;
@@ -139,7 +139,7 @@ namespace MainProg
             workProsess.Run();
         }
 
-        internal delegate void DelegateAddJob(int processExitCode, bool lastJobForThisProduct, bool install);
+        internal delegate void DelegateGetProcessExitStatus(int processExitCode, bool lastJobForThisProduct, bool install);
         internal void UpdateJobStatus(string statusMessage)
         {
             this.m_DelegateSetNodeStatusIcon(DefaultInstallIconIndex, false, false);

@@ -472,9 +472,9 @@ namespace MainProg
           CheckCharacters = true
         };
 
-        using (XmlReader xw = XmlReader.Create(xmlFileName.FullName, xmlReaderSettings))
+        using (XmlReader xmlReader = XmlReader.Create(xmlFileName.FullName, xmlReaderSettings))
         {
-          readSettingsFromFile = (ApplicationSettingsUserData)xmlSerializer.Deserialize(xw);
+          readSettingsFromFile = (ApplicationSettingsUserData)xmlSerializer.Deserialize(xmlReader);
         }
       }
       catch (Exception exc)

@@ -518,13 +518,13 @@ namespace MainProg
           xmlReaderSettings.Schemas.Add(schema);
           xmlReaderSettings.Schemas.Compile();
 
-          using (XmlReader xw = XmlReader.Create(xmlFileName, xmlReaderSettings))
+          using (XmlReader xmlReader = XmlReader.Create(xmlFileName, xmlReaderSettings))
           {
             try
             {
               // Validation problems do not stop deserialization. They are only recorded through
               // ValidationCallBack, so a file that breaks the schema can still return true.
-              packageContets = (PackageContents)xmlSerializer.Deserialize(xw);
+              packageContets = (PackageContents)xmlSerializer.Deserialize(xmlReader);
             }
             catch (Exception exc)
             {

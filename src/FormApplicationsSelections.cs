@@ -497,8 +497,8 @@ namespace MainProg
                     
                     )
                 {
-                    IEnumerable<DescriptionListBoxItem> xx = x.getProductNameAndInstallStatusInCurrentSetupFolder(true);
-                    foreach (DescriptionListBoxItem descriptionListBoxItem in xx) {
+                    IEnumerable<DescriptionListBoxItem> productLines = x.getProductNameAndInstallStatusInCurrentSetupFolder(true);
+                    foreach (DescriptionListBoxItem descriptionListBoxItem in productLines) {
                         descriptionListBoxItem.ItemColor = Color.Red;
                         ListBoxDescriptionXAdd(new List<DescriptionListBoxItem> { descriptionListBoxItem });
                     }
@@ -530,8 +530,8 @@ namespace MainProg
                     IEnumerable<DescriptionListBoxItem> tList = ((ProductNode)node).getProductNameAndInstallStatusInCurrentSetupFolder(true);
                     foreach (DescriptionListBoxItem line in tList)
                     {
-                        DescriptionListBoxItem countExistFlask = thisDescriptionList.Find(o => o.Message.Equals(line.Message));
-                        if (countExistFlask == null)
+                        DescriptionListBoxItem existingLine = thisDescriptionList.Find(o => o.Message.Equals(line.Message));
+                        if (existingLine == null)
                         {
                             thisDescriptionList.Add(line);
                         }

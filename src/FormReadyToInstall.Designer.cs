@@ -183,7 +183,7 @@ namespace MainProg {
             this.Text = "MELVENIX - Software Installer";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormReadyToInstall_FormClosing);
             this.Load += new System.EventHandler(this.FormReadyToInstall_Load);
-            this.Shown += new System.EventHandler(this.FormWelcome_Shown);
+            this.Shown += new System.EventHandler(this.FormReadyToInstall_Shown);
             this.Enter += new System.EventHandler(this.FormReadyToInstall_Enter);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);

@@ -193,7 +193,7 @@ namespace MainProg
             Close();
         }
 
-        private void FormWelcome_Shown(object sender, EventArgs e)
+        private void FormReadyToInstall_Shown(object sender, EventArgs e)
         {
         }
 
@@ -307,15 +307,14 @@ namespace MainProg
         }
 
         /// <summary>
-        /// The nodeIndex argument is a state image index (a JobListStatusIcon value), not a node
-        /// position.
+        /// The iconIndex argument is a state image index, a JobListStatusIcon value.
         /// </summary>
-        private void SetNodeStatusIcon(int nodeIndex, bool jobSuccess, bool outOfDiscSpace)
+        private void SetNodeStatusIcon(int iconIndex, bool jobSuccess, bool outOfDiscSpace)
         {
             Program.JobsInQueueQ.setLastJobSuccess = jobSuccess;
             if (outOfDiscSpace)
                 Program.OutOfDiscSpace = true;
-            if (_nodeInWork != null) _nodeInWork.StateImageIndex = nodeIndex;
+            if (_nodeInWork != null) _nodeInWork.StateImageIndex = iconIndex;
         }
 
         private void SetNodeText(string nodeText)

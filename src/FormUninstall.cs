@@ -42,7 +42,7 @@ public class FormUninstall : Form
 
     ThreadDel.m_DelegateSetNodeText = SetNodeText;
 
-    ThreadDel.m_DelegateSelectNodeByTag = DelegateSelectNodeByTag;
+    ThreadDel.m_DelegateSelectNodeByTag = SelectNodeByTag;
 
     ThreadDel.m_DelegateRemoveCurrentNode = RemoveNodeInWork;
 
@@ -51,7 +51,7 @@ public class FormUninstall : Form
     workProsess.m_td = ThreadDel;
   }
 
-  private void DelegateSelectNodeByTag(string selectNodeTag)
+  private void SelectNodeByTag(string selectNodeTag)
   {
     SelectNodeTag = selectNodeTag;
   }
@@ -71,13 +71,13 @@ public class FormUninstall : Form
   /// The icon, text and remove callbacks act on SelectedNode, so the worker must select the job's
   /// node by tag first; with no selection only the success flag is recorded.
   /// </summary>
-  private void SetNodeStatusIcon(int nodeIndex, bool jobSuccess, bool outOfDiscSpace)
+  private void SetNodeStatusIcon(int iconIndex, bool jobSuccess, bool outOfDiscSpace)
   {
     Program.JobsInQueueQ.setLastJobSuccess = jobSuccess;
 
     if (treeViewInstalledApps.SelectedNode != null)
     {
-      treeViewInstalledApps.SelectedNode.StateImageIndex = nodeIndex;
+      treeViewInstalledApps.SelectedNode.StateImageIndex = iconIndex;
     }
   }
 
@@ -285,15 +285,15 @@ public class FormUninstall : Form
         sTextInstallUninstallFails = sText + "Successfully uninstalled " + Program.JobsInQueueQ.NoOfProductsSuccessfulUninstall +
           " application" + (Program.JobsInQueueQ.NoOfProductsSuccessfulUninstall == 1 ? "" : "s") + ". ";
 
-        int iTmp = Program.JobsInQueueQ.NoOfProductsInstallFailed;
+        int iNoOfFailedSetups = Program.JobsInQueueQ.NoOfProductsInstallFailed;
 
-        if (iTmp > 1)
+        if (iNoOfFailedSetups > 1)
         {
           sTextInstallUninstallFails =
-            sTextInstallUninstallFails + iTmp + " setups failed. ";
+            sTextInstallUninstallFails + iNoOfFailedSetups + " setups failed. ";
         }
 
-        if (iTmp == 1)
+        if (iNoOfFailedSetups == 1)
         {
           sTextInstallUninstallFails += "1 setup failed. ";
         }
@@ -378,11 +378,11 @@ public class FormUninstall : Form
     Close();
   }
 
-  private void FormWelcome_Shown(object sender, EventArgs e)
+  private void FormUninstall_Shown(object sender, EventArgs e)
   {
   }
 
-  private void FormWelcome_Load(object sender, EventArgs e)
+  private void FormUninstall_Load(object sender, EventArgs e)
   {
   }
 
@@ -431,10 +431,10 @@ public class FormUninstall : Form
     {
       if (objTreeNode.Checked)
       {
-        string[] sFilePathParts = objTreeNode.Tag.ToString().Split(';');
+        string[] sTagParts = objTreeNode.Tag.ToString().Split(';');
 
-        int iProductIndex = System.Convert.ToInt32(sFilePathParts[0]);
-        int iInstallIndex = System.Convert.ToInt32(sFilePathParts[1]);
+        int iProductIndex = System.Convert.ToInt32(sTagParts[0]);
+        int iInstallIndex = System.Convert.ToInt32(sTagParts[1]);
 
         Utils.JobInQueue objJobInQueue = new()
         {
@@ -702,8 +702,8 @@ public class FormUninstall : Form
     StartPosition = FormStartPosition.Manual;
     Text = "MELVENIX - Software Installer";
     FormClosing += FormUninstall_FormClosing;
-    Load += FormWelcome_Load;
-    Shown += FormWelcome_Shown;
+    Load += FormUninstall_Load;
+    Shown += FormUninstall_Shown;
     ((ISupportInitialize)pictureBox1).EndInit();
     ((ISupportInitialize)pictureBox2).EndInit();
     contextMenuStripUninstall.ResumeLayout(false);

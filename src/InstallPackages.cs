@@ -581,20 +581,18 @@ namespace MainProg
 
         internal static string MsiGetProperty(MsiDbOject msiDb, string getThisPropertyValue)
         {
-            WindowsInstaller.View getProductCodeView = null;
+            WindowsInstaller.View propertyView = null;
             try
             {
                 WindowsInstaller.Record getPropertyParameter = Program.Msinstaller.CreateRecord(1);
                 getPropertyParameter[1] = getThisPropertyValue;
                 // The parameter marker keeps the property name out of the query text. Column 2 of
                 // the Property table holds the value.
-                getProductCodeView = msiDb.MsiDb.OpenView("SELECT * FROM Property WHERE Property = ?");
-                getProductCodeView.Execute(getPropertyParameter);
+                propertyView = msiDb.MsiDb.OpenView("SELECT * FROM Property WHERE Property = ?");
+                propertyView.Execute(getPropertyParameter);
                 // Fetch returns null when no such property exists. Indexing it then throws, and
                 // the catch turns that into a message box and an empty string.
-                WindowsInstaller.Record getProductCodeRecord = getProductCodeView.Fetch();
-                string getProductCodePropertyValue = getProductCodeRecord[2];
-                return getProductCodePropertyValue;
+                return propertyView.Fetch()[2];
             }
             catch (Exception ex)
             {
@@ -607,10 +605,10 @@ namespace MainProg
             {
                 // The view is released, also after a failure, so the COM object does not keep the
                 // MSI file open. The record objects are not released.
-                if (getProductCodeView != null)
+                if (propertyView != null)
                 {
-                    getProductCodeView.Close();
-                    if (Marshal.IsComObject(getProductCodeView)) Marshal.FinalReleaseComObject(getProductCodeView);
+                    propertyView.Close();
+                    if (Marshal.IsComObject(propertyView)) Marshal.FinalReleaseComObject(propertyView);
                 }
             }
 

@@ -1035,24 +1035,24 @@ namespace MainProg
                     if (cLSIDKey != null)
                         Registry.CurrentUser.DeleteSubKeyTree(cLSIDPath + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
 
-            const string infFile = "-s vbscript.dll";
-            ProcessStartInfo procOutput = new ProcessStartInfo
+            const string regsvr32Arguments = "-s vbscript.dll";
+            ProcessStartInfo regsvr32StartInfo = new ProcessStartInfo
                                  {
                                      FileName = "regsvr32.exe",
                                      WorkingDirectory = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86),
-                                     Arguments = infFile,
+                                     Arguments = regsvr32Arguments,
                                      WindowStyle = ProcessWindowStyle.Hidden
                                  };
 
-            Process theProcessFor = Process.Start(procOutput);
-            if (theProcessFor != null)
-                theProcessFor.WaitForExit();
+            Process process32Bit = Process.Start(regsvr32StartInfo);
+            if (process32Bit != null)
+                process32Bit.WaitForExit();
 
             // If 64-bits OS; do the same as in the System32 directory.
             if (Is64BitOperatingSystem)
             {
-                procOutput.WorkingDirectory = Environment.SystemDirectory;
-                Process process64Bit = Process.Start(procOutput);
+                regsvr32StartInfo.WorkingDirectory = Environment.SystemDirectory;
+                Process process64Bit = Process.Start(regsvr32StartInfo);
                 if (process64Bit != null) process64Bit.WaitForExit();
             }
         }
@@ -1629,12 +1629,12 @@ namespace MainProg
 
             private static void VerifyAvailableApplications()
             {
-                List<string> productsNotInSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
-                if (productsNotInSetup == null)
+                List<string> productsInSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
+                if (productsInSetup == null)
                     // App is not configured for packages
                     return;
 
-                if (productsNotInSetup.Count == 0)
+                if (productsInSetup.Count == 0)
                 {
                     logEventHandler.LogError("No application is available for installation, searching in subfolders of:\n\t" + ExeDirParentFolderFullName);
                     return;
@@ -1646,12 +1646,12 @@ namespace MainProg
 
             internal static void DisplayCommandLineArgsSyntax(string initialmessage)
             {
-                List<string> productsNotIncurrentSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
-                if (DisplayArgumentsDescription && productsNotIncurrentSetup != null)
+                List<string> productsInCurrentSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
+                if (DisplayArgumentsDescription && productsInCurrentSetup != null)
                 {
-                    string productsNotInSetup = ApplicationConfigs.MergeToString(", ", AppConfig.GetAvailableMelvenixApplicationNames(false));
-                    if (productsNotInSetup.Length == 0)
-                        productsNotInSetup = "(none)";
+                    string productsInSetup = ApplicationConfigs.MergeToString(", ", AppConfig.GetAvailableMelvenixApplicationNames(false));
+                    if (productsInSetup.Length == 0)
+                        productsInSetup = "(none)";
                     string productsInSelectedConfig = ApplicationConfigs.MergeToString(", ", AppConfig.GetAvailableMelvenixApplicationNames(true));
                     if (productsInSelectedConfig.Length == 0)
                         productsInSelectedConfig = "\n  No application is installed.";
@@ -1665,7 +1665,7 @@ namespace MainProg
                         "\n\nSKIP_REBOOT_CHECK, do not stop if a reboot is required" +
                         "\n\nUPDATE_ONLY_INSTALLED_APPLICATIONS, update only installed applications" +
                         "\n\nINSTALL_APPLICATION_GROUP=<group1>,<group2>,...\n  where <group> is one of: \"" + AppConfig.GetAvailableMelvenixApplicationGroupNames(", ", true) + "\"" +
-                        "\n\nINSTALL_APPLICATION=<app1>,<app2>,....\n  where <app> is one of the available installations in setup folder (or \"all\"):\n  \"" + productsNotInSetup + "\"" +
+                        "\n\nINSTALL_APPLICATION=<app1>,<app2>,....\n  where <app> is one of the available installations in setup folder (or \"all\"):\n  \"" + productsInSetup + "\"" +
                         "\n\nUNINSTALL_APPLICATION=<app1>,<app2>,....\n  where <app> is the name of one of the installed applications (or \"all\"):" + productsInSelectedConfig +
                         "\n\nExample 1: Install 4 MELVENIX applications:\n setup INSTALL_APPLICATION=genie64,xtract64,cutres,presel" +
                         "\n\nExample 2: Install two packages (application groups):\n setup INSTALL_APPLICATION_GROUP=fixed,PipelineTools" +
@@ -1784,16 +1784,16 @@ namespace MainProg
                 if (nextArg.CommandContainsEqualSign)
                 {
                     string[] productNamesNotTrimmed = nextArg.CmdParameterValue.Split(new[] { ',', '\"' });
-                    List<string> productsNotInSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
-                    if (productsNotInSetup == null)
+                    List<string> productsInSetup = AppConfig.GetAvailableMelvenixApplicationNames(false);
+                    if (productsInSetup == null)
                         return;
 
                     List<string> productsNotAvailable = new List<string>();
                     List<string> productsNotInstalled = new List<string>();
                     List<string> productNames = new List<string>();
-                    foreach (string productNameTrimmed1 in productNamesNotTrimmed)
+                    foreach (string productNameNotTrimmed in productNamesNotTrimmed)
                     {
-                        string productNameTrimmed = productNameTrimmed1.Trim();
+                        string productNameTrimmed = productNameNotTrimmed.Trim();
 
                         // "All" is a keyword only when it is not also a valid product name.
                         bool selectedAllApps = productNameTrimmed.Equals("All", StringComparison.InvariantCultureIgnoreCase);
@@ -1809,7 +1809,7 @@ namespace MainProg
                                 AppConfig.MelvenixInstPkgs.Find(delegate(InstallPackages o)
                                 { return o.productNameIs(productNameProductNameCaseCorrect); }).ProductIsSeletecdInCommandArgument = true;
 
-                                if (!productsNotInSetup.Contains(productNameProductNameCaseCorrect))
+                                if (!productsInSetup.Contains(productNameProductNameCaseCorrect))
                                 {
                                     // Application selected in command line args is not available to install (missing in top folder).
                                     productsNotAvailable.Add(productNameProductNameCaseCorrect);
@@ -1832,7 +1832,7 @@ namespace MainProg
                         else
                         {
                             // Not a valid product name
-                            productNames.Add(productNameTrimmed1);
+                            productNames.Add(productNameNotTrimmed);
                             if (selectedAllApps)
                             {
                                 // All MELVENIX apps

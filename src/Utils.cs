@@ -550,12 +550,12 @@ namespace MainProg
             g.Dispose();
 
             //Set font relative to the desktop settings
-            foreach (Control c1 in form.Controls)
+            foreach (Control control in form.Controls)
             {
-                Font oldFont2 = c1.Font;
+                Font oldFont = control.Font;
                 // Only direct children change and each keeps its style; controls inside a GroupBox
                 // need the overload below.
-                c1.Font = new Font(SystemFonts.MessageBoxFont.Name, Program.dialogFontsize / dpiRatio, oldFont2.Style, GraphicsUnit.Point);
+                control.Font = new Font(SystemFonts.MessageBoxFont.Name, Program.dialogFontsize / dpiRatio, oldFont.Style, GraphicsUnit.Point);
             }
         }
 
@@ -576,10 +576,10 @@ namespace MainProg
             g.Dispose();
 
             //Set font relative to the desktop settings
-            foreach (Control c4 in groupBox.Controls)
+            foreach (Control control in groupBox.Controls)
             {
-                Font oldFont4 = c4.Font;
-                c4.Font = new Font(SystemFonts.MessageBoxFont.Name, Program.dialogFontsize / dpiRatio, oldFont4.Style, GraphicsUnit.Point);
+                Font oldFont = control.Font;
+                control.Font = new Font(SystemFonts.MessageBoxFont.Name, Program.dialogFontsize / dpiRatio, oldFont.Style, GraphicsUnit.Point);
             }
         }
         private static IEnumerable<string> GetWords(string instr)
