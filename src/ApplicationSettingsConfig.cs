@@ -319,7 +319,7 @@ namespace MainProg
     private static FileInfo UserAppConfigFile => 
       UserAppConfigFilePathIsValid ?
       new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + 
-                                           System.Windows.Forms.Application.CompanyName + "\\" + System.Windows.Forms.Application.ProductName + "\\userconfig.config")
+                                           System.Windows.Forms.Application.CompanyName + "\\" + System.Windows.Forms.Application.ProductName + "\\" + Program.UserConfigFileName)
       : null;
 
     /// <summary>

@@ -114,10 +114,8 @@ namespace MainProg
                 if (_witdh == 0) {
                     throw new Exception("Cannot display description when with is not set!");
                 }
-                string t = Message;
-                int w = _witdh;
                 Size addWidth = TextRenderer.MeasureText( "_____", LbFont);
-                IEnumerable<string> enumerable = Utils.WrapTextList(t, w - addWidth.Width, LbFont);
+                IEnumerable<string> enumerable = Utils.WrapTextList(Message, _witdh - addWidth.Width, LbFont);
                 List<DescriptionListBoxItem> xDescriptionListBoxItems = new List<DescriptionListBoxItem>();
                 foreach (string lineText in enumerable) {
                     // Each wrapped line gets a font of its own from the shared Fontscale, not the
@@ -596,25 +594,24 @@ namespace MainProg
         /// again. The queue is saved after either kind of node.
         /// </summary>
         private void UpdateNodeState(TreeNode tNode, bool changeNodeState) {
-            if (tNode is ProductNode) {
-                var productNode = ((ProductNode)tNode);
+            if (tNode is ProductNode productNode) {
                 productNode.SetNewProductNodeState(changeNodeState ? !productNode.info.Checked : productNode.info.Checked, false);
                 UpdateProductNodeDescription(productNode);
             }
 
 
-            if (tNode is ProductGroupNode) {
+            if (tNode is ProductGroupNode productGroupNode) {
                 // ReSharper disable once RedundantAssignment
                 bool newCheckedState = false;
                 if (changeNodeState) {
-                    newCheckedState = !((ProductGroupNode)tNode)._checked;
+                    newCheckedState = !productGroupNode._checked;
                 }
                 else {
-                    newCheckedState = ((ProductGroupNode)tNode)._checked;
+                    newCheckedState = productGroupNode._checked;
                 }
-                ((ProductGroupNode)tNode).SetProductGroupNodeState(newCheckedState);
-                FolderTreeD.SetNewStateOnSubNodes(((ProductGroupNode)tNode).Nodes, changeNodeState, newCheckedState, true);
-                ((ProductGroupNode)tNode).RefreshIcon();
+                productGroupNode.SetProductGroupNodeState(newCheckedState);
+                FolderTreeD.SetNewStateOnSubNodes(productGroupNode.Nodes, changeNodeState, newCheckedState, true);
+                productGroupNode.RefreshIcon();
                 UpdateProductGroupDescription();
             }
             SaveAllSelectedApplicationsInJobsInQueue();
@@ -694,11 +691,10 @@ namespace MainProg
             // A new font is created on every draw call and disposed at its end.
             var textFont = new Font("Microsoft Sans Serif", 8.25F / formGraphicsDpiFactor, FontStyle.Regular, GraphicsUnit.Point, 0);
             SizeF stringSize = e.Graphics.MeasureString(e.Node.Text, textFont);
-            var w = stringSize.Width;
             var newRect = e.Node.Bounds;
             // Width is the measured text width times the form DPI factor. This undoes the reduced
             // point size so the box still fits the text.
-            newRect.Width = (int)(w * Fontscale);
+            newRect.Width = (int)(stringSize.Width * Fontscale);
 
 
             // Any node that is not a ProductNode is cast to ProductGroupNode.
@@ -842,18 +838,13 @@ namespace MainProg
         /// </summary>
         private void buttonShowIconAnnotations_Click(object sender, EventArgs e) {
             listBoxDescription.Items.Clear();
-            string strHint;
 
-
-
-            strHint = "";
-
-            listBoxDescription.Items.Add(new DescriptionListBoxItem(Color.Blue, "Application nodes icons descriptions" + strHint + ":", FontStyle.Italic, Fontscale));
+            listBoxDescription.Items.Add(new DescriptionListBoxItem(Color.Blue, "Application nodes icons descriptions:", FontStyle.Italic, Fontscale));
             foreach (NodeiconIndex nodeIndex in (NodeiconIndex[]) Enum.GetValues(typeof (NodeiconIndex))) {
                 AddIconDescriptionLine(nodeIndex, GetIconDescription(nodeIndex, true), ProductNode.StatusProductsIconsInUse.Contains((int)nodeIndex));
             }
             listBoxDescription.Items.Add(new DescriptionListBoxItem(Color.Blue, "", FontStyle.Italic, Fontscale));
-            listBoxDescription.Items.Add(new DescriptionListBoxItem(Color.Blue, "Application group nodes icons descriptions" + strHint + ":", FontStyle.Italic, Fontscale));
+            listBoxDescription.Items.Add(new DescriptionListBoxItem(Color.Blue, "Application group nodes icons descriptions:", FontStyle.Italic, Fontscale));
             foreach (NodeiconIndex nodeIndex in (NodeiconIndex[])Enum.GetValues(typeof(NodeiconIndex))) {
                 AddIconDescriptionLine(nodeIndex, GetIconDescription(nodeIndex, false), ProductGroupNode.StatusGroupIconsInUse.Contains((int) nodeIndex));
             }

@@ -204,9 +204,8 @@ namespace MainProg
                 // spaces are trimmed before the lookup.
                 string[] registryKeyValue = InstallRegistryCondition.Split(this.installRegistryConditions.ToArray());
                 object installedRegistryValue = Utils.GetRegistryValueName(registryKeyValue[0].Trim(new char[] { '"' }).Trim());
-                if (installedRegistryValue is string)
+                if (installedRegistryValue is string installedRegistryValueString)
                 {
-                    string installedRegistryValueString = (string)installedRegistryValue;
                     if (this.SetupRegistryInstalledValue.Length > 0)
                     {
                         Version installedVersion;

@@ -80,9 +80,8 @@ namespace MainProg
                     // ReSharper disable once AssignNullToNotNullAttribute
                     if (_productGroupIcon != null)
                     {
-                        object tmp = resources.GetObject(_productGroupIcon);
-                        if(tmp is Icon)
-                            return (Icon)tmp;
+                        if(resources.GetObject(_productGroupIcon) is Icon icon)
+                            return icon;
                     }
                     
                     MessageBox.Show(@"Resource " + _productGroupIcon + @" does not exist!");
@@ -348,7 +347,7 @@ namespace MainProg
             // configuration as having at least one complete package. This flag is only ever set
             // here, never cleared.
             if(Nodes.Count > 0 && !_bAnySubGroupsExists && BAllProductsInGroupIsAvailable
-                && ProdCategory != 0)
+                && ProdCategory != Utils.EnumProductCategory.Redist)
                 Program.AppConfig.AnyCompletePackagesIsAvailable = true;
             NodeiconIndex iconIndex;
             if (_bAllProductsInstalled)

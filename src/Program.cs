@@ -487,9 +487,9 @@ namespace MainProg
                             ResourceSet resourceSet =
                                 Resources.ResourceManager.GetResourceSet(System.Globalization.CultureInfo.InvariantCulture,
                                                                          true, true);
-                            if (resourceSet.GetObject(@"MELVENIX_Software___LicenseAgreementText") is string)
+                            if (resourceSet.GetObject(@"MELVENIX_Software___LicenseAgreementText") is string licenseAgreementText)
                             {
-                                formLicenseAgreement.licenseAgreementText.Rtf = (string)resourceSet.GetObject(@"MELVENIX_Software___LicenseAgreementText");
+                                formLicenseAgreement.licenseAgreementText.Rtf = licenseAgreementText;
 
                                 // Find screen resolution scaling factor, depending on the app's DPI-Awareness mode, adjust text size.
                                 Graphics graphics = formLicenseAgreement.CreateGraphics();

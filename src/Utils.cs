@@ -195,13 +195,12 @@ namespace MainProg
             public int CompareTo(object other)
             {
                 // A null value means that this object is greater.
-                if (!(other is JobInQueue))
+                if (!(other is JobInQueue otherJob))
                     return 1;
 
-                JobInQueue o2 = other as JobInQueue;
                 // Category first, by enum value, then product name ignoring case.
-                int testCategory = ProdCategory.CompareTo(o2.ProdCategory);
-                return testCategory != 0 ? testCategory : String.Compare(ProductNameInThisSetup, o2.ProductNameInThisSetup, StringComparison.OrdinalIgnoreCase);
+                int testCategory = ProdCategory.CompareTo(otherJob.ProdCategory);
+                return testCategory != 0 ? testCategory : String.Compare(ProductNameInThisSetup, otherJob.ProductNameInThisSetup, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -496,12 +495,10 @@ namespace MainProg
                         textLine.Substring(wordListFrom, textLine.Length - wordListFrom)));
                 }
 
-                string[] words = allwords.ToArray();
-
                 StringBuilder actualLine = new StringBuilder("");
 
-                // foreach word in the words array
-                foreach (string word in words)
+                // foreach word in the list of words
+                foreach (string word in allwords)
                 {
                     // if the line + the current word fits within maxWith
                     if (actualLine.Length == 0 || TextRenderer.MeasureText(actualLine?.ToString() + word, descrFont).Width <= maxWith)

@@ -36,7 +36,7 @@ namespace MainProg.Properties
 			{
 				if (object.ReferenceEquals(_resMgr, null))
 				{
-					ResourceManager resourceManager = (_resMgr = new ResourceManager("MainProg.Properties.Resources", typeof(Resources).Assembly));
+					_resMgr = new ResourceManager("MainProg.Properties.Resources", typeof(Resources).Assembly);
 				}
 				return _resMgr;
 			}
